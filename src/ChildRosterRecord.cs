@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Collections.Generic;
 
-using GARVILIO;
+using CMN;
 
 namespace Staff.New {
 	public class ChildRosterRecord {
@@ -108,7 +108,6 @@ namespace Staff.New {
 			crr.Eligibility['F'] = dicE2C.ContainsKey('F') ? dicE2C['F'].Count : 0;
 			crr.Eligibility['R'] = dicE2C.ContainsKey('R') ? dicE2C['R'].Count : 0;
 			crr.Eligibility['P'] = dicE2C.ContainsKey('P') ? dicE2C['P'].Count : 0;
-			ret.Add(rd);
 
 			crr.Records = ret;
 			return crr;

@@ -1,0 +1,8 @@
+using CMN;
+
+namespace Staff.New
+{
+    public class Group : DBItem<Group>
+    {
+    }
+}
