@@ -1,5 +1,6 @@
 // Stand-in for the maker's PopUps library: the base of the printed reports and their print preview.
 using System.Data;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Windows.Forms;
@@ -17,6 +18,19 @@ namespace PopUps
         {
             doc_.DocumentName = title;
             doc_.DefaultPageSettings.Margins = new Margins(50, 50, 50, 50);
+            // US Letter, as Mono's settings fall back to A4 after the first document.
+            doc_.DefaultPageSettings.PaperSize = doc_.PrinterSettings.PaperSizes.Cast<PaperSize>()
+                .FirstOrDefault(p => p.Kind == PaperKind.Letter) ?? new PaperSize("Letter", 850, 1100);
+            // Mono's preview draws every page upright, so a landscape page gets a paper turned on its side.
+            doc_.QueryPageSettings += (s, e) =>
+            {
+                var paper = e.PageSettings.PaperSize;
+                if (e.PageSettings.Landscape)
+                {
+                    e.PageSettings.PaperSize = new PaperSize(paper.PaperName, paper.Height, paper.Width);
+                    e.PageSettings.Landscape = false;
+                }
+            };
             doc_.BeginPrint += (s, e) => currentPage_ = 0;
             doc_.PrintPage += (s, e) =>
             {

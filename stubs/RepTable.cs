@@ -40,6 +40,8 @@ namespace RepTable
         public void AdjustHeightByCell(int col, Graphics g)
         {
             var cell = owner_.GetCell(col, index_);
+            if (cell == null)
+                return;
             var widths = owner_.Widths(owner_.Width > 0 ? owner_.Width : owner_.Columns.Sum(c => c.Width));
             Height = Math.Max(Height, owner_.CellHeight(cell, Table.SpanWidth(widths, col, cell.ColSpan), g));
         }
@@ -163,7 +165,8 @@ namespace RepTable
             using (var font = FontOf(Parse(style)))
             {
                 var s = g.MeasureString(text, font, new SizeF(width > 0 ? width * unit_ : 100000, 100000));
-                return new SizeF(s.Width / unit_, s.Height / unit_);
+                // A unit more than measured, so that drawing in exactly that width does not wrap.
+                return new SizeF((s.Width + 1) / unit_, s.Height / unit_);
             }
         }
 
@@ -171,7 +174,7 @@ namespace RepTable
         {
             if (cell == null || cell.Style == "-")
                 return 0;
-            return cell.Table != null ? cell.Table.Width : Measure(g, cell.Text, cell.Style, 0).Width + 2 * margin;
+            return cell.Table != null ? Math.Max(cell.Table.Width, cell.Table.Columns.Sum(c => c.Width)) : Measure(g, cell.Text, cell.Style, 0).Width + 2 * margin;
         }
 
         internal float CellHeight(Cell cell, float width, Graphics g)
@@ -252,7 +255,7 @@ namespace RepTable
                 var d = Parse(cell.Style);
                 string align;
                 d.TryGetValue("align", out align);
-                var format = new StringFormat { LineAlignment = StringAlignment.Center,
+                var format = new StringFormat { FormatFlags = StringFormatFlags.NoClip, LineAlignment = StringAlignment.Center,
                     Alignment = align == "center" ? StringAlignment.Center : align == "right" ? StringAlignment.Far : StringAlignment.Near };
                 using (var font = FontOf(d))
                     g.DrawString(cell.Text, font, Brushes.Black, new RectangleF((rect.X + margin) * unit_, (rect.Y + margin) * unit_,
