@@ -91,7 +91,12 @@ namespace Staff.New
         public override void PrintPage(PrintPageEventArgs e)
         {
             // Each page prints one date; page N uses the Nth date in ascending order. A blank form
-            // prints with no date, menu or counts.
+            // prints with no date, menu or counts; a dated form without dates prints no pages.
+            if (!blank_ && dates_.Count == 0)
+            {
+                e.Cancel = true;
+                return;
+            }
             DTime date = blank_ ? null : new DTime(dates_.Keys[currentPage_ - 1]);
 
             RepTable.Table table = new RepTable.Table();
