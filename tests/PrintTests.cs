@@ -75,7 +75,7 @@ namespace Staff.New.Tests
                 Assert.NotEqual(pages[0], pages[1]);
 
                 Assert.Equal(7, new Menu(p, menu, Columns(), Day(3, 1), Day(3, 7)).Pages().Length);
-                // A range with from after to, or counts with no dates, cancels the print instead of throwing.
+                // A range with from after to cancels the print instead of throwing.
                 Assert.Null(Record.Exception(() => new Menu(p, menu, Columns(), Day(3, 7), Day(3, 1)).Pages()));
             }
         }
