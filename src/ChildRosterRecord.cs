@@ -9,12 +9,10 @@ namespace Staff.New {
 		public List<List<string>> Records = new List<List<string>>();
 		public Dictionary<char, int> Eligibility = new Dictionary<char, int>();
 
-		public static ChildRosterRecord From(CMN.DBItem<Customer>.List_t clients_, Dictionary<DateTime, CMN.DBItem<CustomerService>.List_t> visits, DateTime day) {
-			Dictionary<uint, DateTime> incl;
+		public static ChildRosterRecord From(CMN.DBItem<Customer>.List_t clients, Dictionary<DateTime, CMN.DBItem<CustomerService>.List_t> visits, DateTime day) {
 			List<List<String>> ret;
 			DateTime start, end;
 
-			incl = new Dictionary<uint, DateTime>();
 			ret = new List<List<string>>();
 
 			// Walk back to the most recent October so the columns cover the program year; a March
@@ -26,33 +24,33 @@ namespace Staff.New {
 			// For a day on the first of a month this is that month's last day, e.g. March 1 gives
 			// March 31.
 			end = day.AddMonths(1).AddDays(-1);
-			var dicE2C = new Dictionary<char, List<uint>>();
-			foreach (var clnt in (List<Customer>) clients_) {
+			var childrenByEligibility = new Dictionary<char, List<uint>>();
+			foreach (var clnt in clients) {
 				var found = false;
-				var Etype = clnt.EligibilityOn(day.AddMonths(1).AddDays(-1));
+				var eligibility = clnt.EligibilityOn(day.AddMonths(1).AddDays(-1));
 				var first = true;
 
-				var v = false;
-				foreach (var ent in clnt.Enrolls.Keys) {
-					var enrol = clnt.Enrolls[ent];
-					// Only periods touching the reported month set v, so only those children count
-					// toward the category totals.
-					if (DTime.HasIntersection(day, day.AddMonths(1).AddDays(-1), new DTime(ent), enrol))
-						v = true;
+				var inMonth = false;
+				foreach (var periodStart in clnt.Enrolls.Keys) {
+					var periodEnd = clnt.Enrolls[periodStart];
+					// Only periods touching the reported month set inMonth, so only those children
+					// count toward the category totals.
+					if (DTime.HasIntersection(day, day.AddMonths(1).AddDays(-1), new DTime(periodStart), periodEnd))
+						inMonth = true;
 
 					DTime enrollStart = null, enrollEnd = null;
 
 					// Keep periods that overlap the span from start to end, including ones that
 					// run across its start or its end.
-					if (DTime.HasIntersection(start, end, new DTime(ent), enrol)) {
-						enrollStart = new DTime(ent);
-						enrollEnd = enrol;
-					} else if (ent <= start && (enrol == null || enrol.Date >= start)) {
-						enrollStart = new DTime(ent);
-						enrollEnd = enrol;
-					} else if (ent <= end && (enrol == null || enrol.Date >= end)) {
-						enrollStart = new DTime(ent);
-						enrollEnd = enrol;
+					if (DTime.HasIntersection(start, end, new DTime(periodStart), periodEnd)) {
+						enrollStart = new DTime(periodStart);
+						enrollEnd = periodEnd;
+					} else if (periodStart <= start && (periodEnd == null || periodEnd.Date >= start)) {
+						enrollStart = new DTime(periodStart);
+						enrollEnd = periodEnd;
+					} else if (periodStart <= end && (periodEnd == null || periodEnd.Date >= end)) {
+						enrollStart = new DTime(periodStart);
+						enrollEnd = periodEnd;
 					}
 
 					if (enrollStart != null) {
@@ -69,17 +67,17 @@ namespace Staff.New {
 						// Open-ended periods, and those ending after the span, leave the end date
 						// blank.
 						data.Add((enrollEnd != null && enrollEnd.Date <= end) ? DTime.ToMMddyyyy(enrollEnd, "/") : "");
-						data.Add(Etype == 'F' ? "V" : " ");
-						data.Add(Etype == 'R' ? "V" : " ");
-						data.Add(Etype == 'P' ? "V" : " ");
-						if (Etype != ' ') {
-							if(v) {
-								if (!dicE2C.ContainsKey(Etype))
-									dicE2C[Etype] = new List<uint>();
+						data.Add(eligibility == 'F' ? "V" : " ");
+						data.Add(eligibility == 'R' ? "V" : " ");
+						data.Add(eligibility == 'P' ? "V" : " ");
+						if (eligibility != ' ') {
+							if(inMonth) {
+								if (!childrenByEligibility.ContainsKey(eligibility))
+									childrenByEligibility[eligibility] = new List<uint>();
 								// A child with several periods is still counted once per category.
-								if (!dicE2C[Etype].Contains(clnt.Id)) {
-									Debug.Print(String.Format("{0}\t{1}, {2}", Etype, clnt.LastName, clnt.FirstName));
-									dicE2C[Etype].Add(clnt.Id);
+								if (!childrenByEligibility[eligibility].Contains(clnt.Id)) {
+									Debug.Print(String.Format("{0}\t{1}, {2}", eligibility, clnt.LastName, clnt.FirstName));
+									childrenByEligibility[eligibility].Add(clnt.Id);
 								}
 							}
 						}
@@ -96,21 +94,21 @@ namespace Staff.New {
 					}
 				}
 			}
-			var rd = new List<string>();
+			var totals = new List<string>();
 			// Six blanks line the totals up under the F, R and P columns.
-			rd.AddRange(new string[] { " ", " ", " ", " ", " ", " " });
-			rd.Add(dicE2C.ContainsKey('F') ? dicE2C['F'].Count.ToString() : " ");
-			rd.Add(dicE2C.ContainsKey('R') ? dicE2C['R'].Count.ToString() : " ");
-			rd.Add(dicE2C.ContainsKey('P') ? dicE2C['P'].Count.ToString() : " ");
-			ret.Add(rd);
+			totals.AddRange(new string[] { " ", " ", " ", " ", " ", " " });
+			totals.Add(childrenByEligibility.ContainsKey('F') ? childrenByEligibility['F'].Count.ToString() : " ");
+			totals.Add(childrenByEligibility.ContainsKey('R') ? childrenByEligibility['R'].Count.ToString() : " ");
+			totals.Add(childrenByEligibility.ContainsKey('P') ? childrenByEligibility['P'].Count.ToString() : " ");
+			ret.Add(totals);
 
-			var crr = new ChildRosterRecord();
-			crr.Eligibility['F'] = dicE2C.ContainsKey('F') ? dicE2C['F'].Count : 0;
-			crr.Eligibility['R'] = dicE2C.ContainsKey('R') ? dicE2C['R'].Count : 0;
-			crr.Eligibility['P'] = dicE2C.ContainsKey('P') ? dicE2C['P'].Count : 0;
+			var record = new ChildRosterRecord();
+			record.Eligibility['F'] = childrenByEligibility.ContainsKey('F') ? childrenByEligibility['F'].Count : 0;
+			record.Eligibility['R'] = childrenByEligibility.ContainsKey('R') ? childrenByEligibility['R'].Count : 0;
+			record.Eligibility['P'] = childrenByEligibility.ContainsKey('P') ? childrenByEligibility['P'].Count : 0;
 
-			crr.Records = ret;
-			return crr;
+			record.Records = ret;
+			return record;
 		}
 	}
 }
