@@ -35,9 +35,9 @@ namespace Staff.New
 
         private static bool Load(string query, Customer.List_t customers, uint[] groups, Dictionary<DateTime, List_t> visits, IDbConnection conn)
         {
-            Customer.Dict_t cds = new Customer.Dict_t();
+            Customer.Dict_t customersById = new Customer.Dict_t();
             foreach (var d in customers)
-                cds[d.Id] = d;
+                customersById[d.Id] = d;
             var vs = new List_t();
             var read = LoadList(DB.QueryCommand(query, conn), vs);
             foreach (var v in vs)
@@ -46,21 +46,21 @@ namespace Staff.New
                 var date = v.Date;
                 // Skip customers not in the list, and visited records on days the customer is not
                 // active; unvisited records on inactive days are kept.
-                if (!cds.ContainsKey(id) || (false == cds[id].ActiveOn(date) && v.Visited))
+                if (!customersById.ContainsKey(id) || (false == customersById[id].ActiveOn(date) && v.Visited))
                     continue;
-                var groups0 = cds[id].InGroupsOn(date);
+                var customerGroups = customersById[id].InGroupsOn(date);
                 // A customer may belong to at most one group on a date; more than one aborts the
                 // whole load with an exception.
-                if (groups0.Length > 1)
+                if (customerGroups.Length > 1)
                 {
                     string errMsg = "customer {0}, {1} included in several groups  on {2}";
-                    errMsg = string.Format(errMsg, cds[id].LastName, cds[id].FirstName, date.ToShortDateString());
+                    errMsg = string.Format(errMsg, customersById[id].LastName, customersById[id].FirstName, date.ToShortDateString());
                     throw new Exception(errMsg);
                 }
 
                 // A null or empty groups array means no group filter; otherwise a record is kept
                 // only if the customer's group on that date is among them.
-                if ((null != groups) && (0 < groups.Length) && (0 == groups0.Intersect(groups).Count()))
+                if ((null != groups) && (0 < groups.Length) && (0 == customerGroups.Intersect(groups).Count()))
                     continue;
 
                 if (!visits.ContainsKey(date))
