@@ -43,9 +43,7 @@ namespace Staff.New
         #region print
         public override bool PreloadData(IDbConnection conn)
         {
-            Boolean ok = true;
-
-            return ok;
+            return true;
         }
 
         void PrintGroups(PrintPageEventArgs e)
@@ -65,8 +63,8 @@ namespace Staff.New
             
             tbl.AdjustAllColumns(0, e.Graphics);
 
-            // Five rows by three columns; each group after the header column adds one, which
-            // assumes at most two groups plus the total.
+            // Five columns by three rows: the header row and a row for each of two groups; the
+            // total, and any further group, adds a row.
             tbl = table.AddTable(0, 5, 3);
             tbl.Width = table.Width;
 
@@ -143,15 +141,15 @@ namespace Staff.New
             {
                 Count = 0;
                 CMN.DBItem<Customer>.List_t list = new CMN.DBItem<Customer>.List_t();
-                Dictionary<DateTime, CMN.DBItem<CustomerService>.List_t> absents = new Dictionary<DateTime,CMN.DBItem<CustomerService>.List_t>();
+                Dictionary<DateTime, CMN.DBItem<CustomerService>.List_t> visits = new Dictionary<DateTime,CMN.DBItem<CustomerService>.List_t>();
 
                 Boolean ok = Customer.LoadForProvider(Provider, list, conn);
-                ok = ok ? CustomerService.Load(Provider, list, from, to, Groups, absents, shifts, conn) : ok;
+                ok = ok ? CustomerService.Load(Provider, list, from, to, Groups, visits, shifts, conn) : ok;
                 if (ok)
                 {
-                    foreach (DateTime d in absents.Keys)
+                    foreach (DateTime d in visits.Keys)
                     {
-                        foreach (CustomerService c in absents[d])
+                        foreach (CustomerService c in visits[d])
                         {
                             if (c.Visited) Count++;
                         }
