@@ -106,36 +106,36 @@ namespace Staff.New
 
             RectangleF rect = new RectangleF();
 
-            string str1 = "Daily Menu and Food Service Record";
-            string str2 = "Bright From The Start";
-            string str3 = "Georgia Department of Early Care and Learning";
-            string str4 = "Child and Adult Care Food Program";
-            string str5 = "Center: \"" + provider_.Company.Name + "\"";
-            string str6 = "Date of Meal Service: " + (date == null ? "" : dw[(int)date.Date.DayOfWeek]) + "    " + DTime.ToMMddyy(date, "/");
-            string str7 = "Site Address:  " + provider_.Company.Address + " " + provider_.Company.City + ", " + provider_.Company.State + ", " + provider_.Company.Zip;
-            string str8 = "Instructions:  At the service or completion of the meal or snack, enter the actual menu served along with the number of eligible, enrolled participants who were served the applicable meal or snack.  Child care programs must enter the number of meals served in each of the age groups indicated.  Transfer totals at the end of the day to the Monthly Record of Meals and Snacks Served form.  Federal rules require that a center record the number of meals or snacks served to staff that work in food service or eat with children, but staff meals cannot be included on the claim for reimbursement.";
+            string formTitle = "Daily Menu and Food Service Record";
+            string programName = "Bright From The Start";
+            string department = "Georgia Department of Early Care and Learning";
+            string foodProgram = "Child and Adult Care Food Program";
+            string centerName = "Center: \"" + provider_.Company.Name + "\"";
+            string serviceDate = "Date of Meal Service: " + (date == null ? "" : dw[(int)date.Date.DayOfWeek]) + "    " + DTime.ToMMddyy(date, "/");
+            string siteAddress = "Site Address:  " + provider_.Company.Address + " " + provider_.Company.City + ", " + provider_.Company.State + ", " + provider_.Company.Zip;
+            string instructions = "Instructions:  At the service or completion of the meal or snack, enter the actual menu served along with the number of eligible, enrolled participants who were served the applicable meal or snack.  Child care programs must enter the number of meals served in each of the age groups indicated.  Transfer totals at the end of the day to the Monthly Record of Meals and Snacks Served form.  Federal rules require that a center record the number of meals or snacks served to staff that work in food service or eat with children, but staff meals cannot be included on the claim for reimbursement.";
 
-            table.Add(0, str1, style1 + center);
-            table.Add(0, str2, style2 + center);
-            table.Add(0, str3, style2 + center);
-            table.Add(0, str4, style2 + center);
+            table.Add(0, formTitle, style1 + center);
+            table.Add(0, programName, style2 + center);
+            table.Add(0, department, style2 + center);
+            table.Add(0, foodProgram, style2 + center);
 
             table.AddRowSpace(0.02F);
 
             Table tbl1 = table.AddObjectRow(0, table.Rows.Count, new Object[] {
-                str5, style2
+                centerName, style2
                 , " ", "-"
-                , str6, style2 }, e.Graphics, true);
+                , serviceDate, style2 }, e.Graphics, true);
 
-            table.Add(0, str7, style3);
+            table.Add(0, siteAddress, style3);
 
-            tbl1 = table.AddObjectRow(0, table.Rows.Count, new Object[] { str8, style4 }, e.Graphics);
+            tbl1 = table.AddObjectRow(0, table.Rows.Count, new Object[] { instructions, style4 }, e.Graphics);
             tbl1.Columns[0].Width = table.Width;
             tbl1.Rows[0].AdjustHeightByCell(0, e.Graphics);
             
             // Nine columns: component labels, components, menu, then one per participant column
-            // plus the two total rows. This assumes columns_ has exactly four entries; more would
-            // index past the grid.
+            // plus the two total columns. This makes room for four participant columns; more grow
+            // the grid.
             Table tbl = table.AddTable(0, 9, 7);
             tbl.Width = table.Width;
 
@@ -147,7 +147,7 @@ namespace Staff.New
             tbl.GetCell(0, 1).ColSpan = 2;
             tbl.Add(2, 1, "Menu", styleData + center);
 
-            int row = 3;
+            int col = 3;
             Table t = null;
 
             // Adult columns get a nested header with the triple-star mark that refers to the
@@ -156,7 +156,7 @@ namespace Staff.New
             {
                 if (c.Adult)
                 {
-                    t = tbl.AddTable(row, 1, 2, 2);
+                    t = tbl.AddTable(col, 1, 2, 2);
 
                     t.Add(0, 0, "***", styleRef + ";align:right");
                     t.Add(1, 0, "Adult", styleSmall);
@@ -171,13 +171,13 @@ namespace Staff.New
                 }                
                 else
                 {
-                    tbl.Add(row, 1, c.Title, styleData + center);                    
+                    tbl.Add(col, 1, c.Title, styleData + center);                    
                 }
-                row++;
+                col++;
             }
 
-            tbl.Add(row++, 1, "Total\nServed\nPer Meal", styleSmall);
-            tbl.Add(row++, 1, "Total\nStaff\nServed\nper Meal", styleSmall);
+            tbl.Add(col++, 1, "Total\nServed\nPer Meal", styleSmall);
+            tbl.Add(col++, 1, "Total\nStaff\nServed\nper Meal", styleSmall);
 
             // Header cells in columns 3 and beyond are measured so the count columns fit their
             // titles.
@@ -268,17 +268,16 @@ namespace Staff.New
 
                 // Menu text for meal m comes from index m of that date's array; a missing date or
                 // a shorter array leaves the cell empty instead of throwing.
-                string mt = blank_ ? "" : (menu_.ContainsKey(date.Date) && menu_[date.Date].Length > m) ? menu_[date.Date][m] : "";
-                string smt = style3;
-                tbl.Add(2, m + 2, mt, smt);
+                string menuText = blank_ ? "" : (menu_.ContainsKey(date.Date) && menu_[date.Date].Length > m) ? menu_[date.Date][m] : "";
+                tbl.Add(2, m + 2, menuText, style3);
                 tbl.GetCell(2, m + 2).outerBorderWidth = 0.01F;
 
                 for (int i = 0; i < columns_.Count + 2; i++)
                 {
-                    // Rows past the last column are the two total rows and always print empty. A
+                    // Columns past the last participant column are the two totals and print empty. A
                     // column with no entry for the date prints empty, but a present entry must
                     // have at least five counts or indexing by m throws.
-                    uint n = (uint)(blank_ ? 0 : (i < columns_.Count && columns_[i].Counts.ContainsKey(date.Date) ? columns_[i].Counts[date.Date][m] : 0));
+                    uint n = blank_ ? 0 : (i < columns_.Count && columns_[i].Counts.ContainsKey(date.Date) ? columns_[i].Counts[date.Date][m] : 0);
                     // A zero count prints as a space so the cell stays blank for hand entry.
                     tbl.Add(3 + i, m + 2, n > 0 ? n.ToString() : " ", "fontFamily:Arial;fontSize:14;fontStyle:bold" + center);
                     tbl.GetCell(3 + i, m + 2).outerBorderWidth = 0.01F;
@@ -289,14 +288,14 @@ namespace Staff.New
             // Column 2 (menu text) takes whatever width the fitted columns leave. With a 7.5 wide
             // table and other columns totalling 5.0, it gets 2.5; a negative result means the
             // fitted columns overflow the page.
-            float width_ = tbl.Width;
+            float menuWidth = tbl.Width;
             for (int i = 0; i < tbl.Columns.Count; i++)
             {
                 if (i != 2)
-                    width_ -= tbl.Columns[i].Width;
+                    menuWidth -= tbl.Columns[i].Width;
             }
 
-            tbl.Columns[2].Width = width_;
+            tbl.Columns[2].Width = menuWidth;
 
             Table tbl2 = tbl.AddObjectRow(0, tbl.Rows.Count, new Object[] {
                                                 "*", style5
