@@ -16,7 +16,7 @@ namespace Staff.New
             get { double d = 0;
                 if (Days > 0)
                 {
-                    d = (Single)Total / (Single)Days;
+                    d = (Single)Total / Days;
                     // Rounds a fractional average up: Total 45 over Days 4 gives 11.25, reported
                     // as 12. With no days it stays 0.
                     if (d > (int)d) d = (int)(d + 1);
